@@ -296,6 +296,13 @@ namespace SimplicityShortcutCreator
                 }
                 catch (Exception ex)
                 {
+                    // release the shortcut, if one was created
+                    if (m_Shortcut != null)
+                    {
+                        m_Shortcut.Dispose();
+                        m_Shortcut = null;
+                    }
+
                     // assemble error messages in string array
                     sExceptionStrings = new string[6];
                     sExceptionStrings[0] = "This application failed to create a new Kas~Kel SimplicityPlus shortcut." + "\r\n" + "This is most likely due to a lack of Windows permissions." + "\r\n" + "\r\n" + "The error information is displayed below:" + "\r\n" + "\r\n";
